@@ -19,7 +19,7 @@ namespace NDT
 
     public enum eDiagnosticRunMode
     {
-        Single,
+        Standard,
         Recurring,
         Continuous
     }
