@@ -410,6 +410,10 @@ namespace NDT
             config.RepeatTotalCount = Settings.getConfigParameter_Int("PI_REPEAT_TOTAL_COUNT");
             config.RepeatTotalDuration = Settings.getConfigParameter_Int("PI_REPEAT_TOTAL_DURATION");
             config.RepeatReportEvery = Settings.getConfigParameter_Bool("PB_REPEAT_REPORT_EVERY");
+            if (config.RepeatTotalDuration > 0)
+                radio_repeat_time.IsChecked = true;
+            else
+                radio_repeat_count.IsChecked = true;
 
             config.HasUnsavedChanges = false;
             config.CredentialsChanged = false;
@@ -507,8 +511,15 @@ namespace NDT
             config.MediaUseLocalDcOnly = Settings.getConfigParameter_Bool("PB_CONT_MEDIA_LOCAL_DC_ONLY");
             config.PingUseLocalDcOnly = Settings.getConfigParameter_Bool("PB_CONT_PING_LOCAL_DC_ONLY");
             config.AutoReportInterval = Settings.getConfigParameter_String("PS_CONT_REPORT_INTERVAL");
+            foreach (RadioButton radio in new[] { radio_auto_report_1_hour, radio_auto_report_12_hours, radio_auto_report_24_hours })
+                radio.IsChecked = ((string)radio.Tag == config.AutoReportInterval);
         
             config.CurrentConfig = prevConfig;
+        }
+
+        private void radio_auto_report_checked(object sender, RoutedEventArgs e)
+        {
+            config.AutoReportInterval = (string)((RadioButton)sender).Tag;
         }
 
         private void saveContinuousMonSettings()
