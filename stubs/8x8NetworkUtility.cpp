@@ -221,7 +221,8 @@ DIAG_API int DIAG_CALL Diag_SetResultsCbk(ResultsCbk pfnCallback)
 
 DIAG_API int DIAG_CALL Diag_SetDirectories(char* pchAppDirectory, char* pchLogDirectory)
 {
-    appDirectory = (pchAppDirectory != nullptr) ? pchAppDirectory : "NetworkUtility";
+    // Absolute, as a file dialog may change the working folder later.
+    appDirectory = std::filesystem::absolute((pchAppDirectory != nullptr) ? pchAppDirectory : "NetworkUtility").string();
     logDirectory = (pchLogDirectory != nullptr) ? pchLogDirectory : appDirectory + "/logs";
     return 0;
 }
