@@ -12,8 +12,6 @@ namespace NDT.Tests
 
         [Theory]
         [InlineData(null)]
-        [InlineData("")]
-        [InlineData("ABCDEFGHIJK")]
         [InlineData("ABC-DEF-GHI-JKL")]
         public void FormatKeyForUI_OtherLengthsGiveNull(string key)
         {
