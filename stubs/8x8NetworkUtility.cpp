@@ -318,10 +318,11 @@ DIAG_API int DIAG_CALL Diag_GetConfigParam(char* pchParamName, void* pParamValue
 {
     std::lock_guard<std::mutex> guard(configLock);
     std::string name = pchParamName;
-    if (name.length() < 2 || params.count(Key(currentProfile, name)) == 0)
+    auto it = (name.length() < 2) ? params.end() : params.find(Key(currentProfile, name));
+    if (it == params.end())
         return -1;
 
-    const std::string& value = params[Key(currentProfile, name)];
+    const std::string& value = it->second;
 
     if (name[1] == 'S')
         *(char**)pParamValue = (char*)(answers[name] = value).c_str();
