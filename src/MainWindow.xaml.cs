@@ -694,7 +694,7 @@ namespace NDT
             }
 
             // Add test result info to details section
-            curTestResult.TestDetails += String.Format(msg); // Just output regular text on updates so that a block is more coherant
+            curTestResult.TestDetails += msg; // Just output regular text on updates so that a block is more coherant
         }
 
         public void markAllSkippedTests()
