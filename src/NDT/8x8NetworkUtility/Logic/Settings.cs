@@ -110,7 +110,9 @@ namespace NDT
             unsafe
             {
                 char* paramValue = null;
-                DLL.Diag_GetConfigParam((char*)Marshal.StringToHGlobalAnsi(paramName), &paramValue);
+                IntPtr name = Marshal.StringToHGlobalAnsi(paramName);
+                DLL.Diag_GetConfigParam((char*)name, &paramValue);
+                Marshal.FreeHGlobal(name);
 
                 if (paramValue == null)
                 {
@@ -128,7 +130,9 @@ namespace NDT
             unsafe
             {
                 int paramValue = 0;
-                DLL.Diag_GetConfigParam((char*)Marshal.StringToHGlobalAnsi(paramName), (void*)&paramValue);
+                IntPtr name = Marshal.StringToHGlobalAnsi(paramName);
+                DLL.Diag_GetConfigParam((char*)name, (void*)&paramValue);
+                Marshal.FreeHGlobal(name);
                 return paramValue;
             }
         }
@@ -138,7 +142,9 @@ namespace NDT
             unsafe
             {
                 int paramValue = 0;
-                DLL.Diag_GetConfigParam((char*)Marshal.StringToHGlobalAnsi(paramName), (void*)&paramValue);
+                IntPtr name = Marshal.StringToHGlobalAnsi(paramName);
+                DLL.Diag_GetConfigParam((char*)name, (void*)&paramValue);
+                Marshal.FreeHGlobal(name);
                 return paramValue == 1;
             }
         }
@@ -146,7 +152,11 @@ namespace NDT
         {
             unsafe
             {
-                DLL.Diag_SetConfigParam((char*)Marshal.StringToHGlobalAnsi(paramName), (void*)Marshal.StringToHGlobalAnsi(paramValue));
+                IntPtr name = Marshal.StringToHGlobalAnsi(paramName);
+                IntPtr value = Marshal.StringToHGlobalAnsi(paramValue);
+                DLL.Diag_SetConfigParam((char*)name, (void*)value);
+                Marshal.FreeHGlobal(value);
+                Marshal.FreeHGlobal(name);
             }
         }
 
@@ -154,7 +164,9 @@ namespace NDT
         {
             unsafe
             {
-                DLL.Diag_SetConfigParam((char*)Marshal.StringToHGlobalAnsi(paramName), (void*)paramValue);
+                IntPtr name = Marshal.StringToHGlobalAnsi(paramName);
+                DLL.Diag_SetConfigParam((char*)name, (void*)paramValue);
+                Marshal.FreeHGlobal(name);
             }
         }
 
@@ -163,7 +175,9 @@ namespace NDT
             unsafe
             {
                 int intValue = paramValue ? 1 : 0;
-                DLL.Diag_SetConfigParam((char*)Marshal.StringToHGlobalAnsi(paramName), (void*)intValue);
+                IntPtr name = Marshal.StringToHGlobalAnsi(paramName);
+                DLL.Diag_SetConfigParam((char*)name, (void*)intValue);
+                Marshal.FreeHGlobal(name);
             }
         }
 
