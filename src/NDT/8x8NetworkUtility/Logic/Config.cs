@@ -145,7 +145,9 @@ namespace NDT
         {
             unsafe
             {
-                DLL.Diag_ChooseConfigProfile((char*)Marshal.StringToHGlobalAnsi(newProfile));
+                IntPtr profile = Marshal.StringToHGlobalAnsi(newProfile);
+                DLL.Diag_ChooseConfigProfile((char*)profile);
+                Marshal.FreeHGlobal(profile);
             }
         }
 
