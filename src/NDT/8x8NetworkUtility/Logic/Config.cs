@@ -721,6 +721,7 @@ namespace NDT
             //  if a new config profile is chosen.
             if (PropertyChanged != null && !String.Equals(info, "HasUnsavedChanges") &&
                                            !String.Equals(info, "TncAccepted")        &&
+                                           !String.Equals(info, "TestFlags")          &&
                                            !String.Equals(info, "CurrentConfig"))
             {
                 HasUnsavedChanges = true;
