@@ -13,7 +13,7 @@ namespace NDT
 
             if(inputStr != String.Empty)
             {
-                Regex ipAddrValidationRegex = new Regex(@"^\d{1,3}\.\d{1,3}\.\d{1,3}\.\d{1,3}$", RegexOptions.IgnoreCase);
+                Regex ipAddrValidationRegex = new Regex(@"^((25[0-5]|2[0-4]\d|[01]?\d?\d)\.){3}(25[0-5]|2[0-4]\d|[01]?\d?\d)$", RegexOptions.IgnoreCase);
                 if (!ipAddrValidationRegex.IsMatch(inputStr))
                 {
                     return new ValidationResult(false, "Must be a valid IPv4 address (x.x.x.x)");
