@@ -97,7 +97,7 @@ namespace NDT
                 Diag_SetPlatform((char*)Marshal.StringToHGlobalAnsi(DIAG_PLATFORM));
                 TestsDict = new Dictionary<int, string>
                 {
-                    { RUN_TESTS, NAME_DNS },
+                    { FLAG_DNS, NAME_DNS },
                     { FLAG_PING, NAME_PING },
                     { FLAG_HTTP, NAME_HTTP },
                     { FLAG_NTP, NAME_NTP },
