@@ -147,9 +147,9 @@ namespace NDT
         {
             try
             {
-                string thing = Marshal.PtrToStringAnsi((IntPtr)data);
+                string msg = Marshal.PtrToStringAnsi((IntPtr)data);
                 MainWindow main = MainWindow.GetInstance();
-                main.updateCurrentTestResult(thing);
+                main.updateCurrentTestResult(msg);
             }
             catch (Exception ex) { }
         }
