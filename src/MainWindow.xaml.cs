@@ -432,38 +432,38 @@ namespace NDT
             int nFlags = 0;
             
             if (config.DnsEnabled == true)
-                nFlags |= 1;
+                nFlags |= DLL.FLAG_DNS;
             if (config.PingEnabled == true)
-                nFlags |= 2;
+                nFlags |= DLL.FLAG_PING;
             if (config.HttpEnabled == true)
-                nFlags |= 4;
+                nFlags |= DLL.FLAG_HTTP;
             if (config.NtpEnabled == true)
-                nFlags |= 8;
+                nFlags |= DLL.FLAG_NTP;
             if (config.PsEnabled == true)
-                nFlags |= 16;
+                nFlags |= DLL.FLAG_PORTSCAN;
             if (config.NatEnabled == true)
-                nFlags |= 32;
+                nFlags |= DLL.FLAG_NAT;
             if (config.SysInfoEnabled == true)
-                nFlags |= 64;
+                nFlags |= DLL.FLAG_SYSINFO;
             if (config.AlgEnabled == true)
-                nFlags |= 128;
+                nFlags |= DLL.FLAG_ALG;
             if (config.MediaEnabled == true)
-                nFlags |= 256;
+                nFlags |= DLL.FLAG_MEDIA;
             if (config.FragEnabled == true)
-                nFlags |= 512;
+                nFlags |= DLL.FLAG_FRAG;
             if (config.TraceRtEnabled == true)
-                nFlags |= 1024;
+                nFlags |= DLL.FLAG_TRACERT;
             if (config.BandwidthEnabled == true)
-                nFlags |= 2048;
+                nFlags |= DLL.FLAG_BANDWIDTH;
             if (config.BufferBloatEnabled == true)
-                nFlags |= 4096;
+                nFlags |= DLL.FLAG_BUFFERBLOAT;
             
             // Save all menu selections
             DLL.Diag_SaveCustomTestEnable(nFlags);
 
             // Top bit of nFlags should be set for Repeat Tests, if any are enabled
             if (config.TestsRepeat == true && nFlags != 0)
-                nFlags |= 8192;
+                nFlags |= DLL.FLAG_SUMMARY;
             config.TestFlags = nFlags;
 
             // Save specific iteration counts, thresholds
@@ -545,46 +545,46 @@ namespace NDT
             results.Clear();
 
             // Add new ones as they are assembled            
-            if ((flags & 1) == 1)
+            if ((flags & DLL.FLAG_DNS) == DLL.FLAG_DNS)
                 results.Add(new TestResult("DNS"));
 
-            if ((flags & 2) == 2)
+            if ((flags & DLL.FLAG_PING) == DLL.FLAG_PING)
                 results.Add(new TestResult("Ping"));
 
-            if ((flags & 4) == 4)
+            if ((flags & DLL.FLAG_HTTP) == DLL.FLAG_HTTP)
                 results.Add(new TestResult("HTTP/HTTPS"));
 
-            if ((flags & 8) == 8)
+            if ((flags & DLL.FLAG_NTP) == DLL.FLAG_NTP)
                 results.Add(new TestResult("NTP"));
 
-            if ((flags & 16) == 16)
+            if ((flags & DLL.FLAG_PORTSCAN) == DLL.FLAG_PORTSCAN)
                 results.Add(new TestResult("Outbound Connectivity"));
 
-            if ((flags & 32) == 32)
+            if ((flags & DLL.FLAG_NAT) == DLL.FLAG_NAT)
                 results.Add(new TestResult("NAT"));
 
-            if ((flags & 64) == 64)
+            if ((flags & DLL.FLAG_SYSINFO) == DLL.FLAG_SYSINFO)
                 results.Add(new TestResult("System Info"));
 
-            if ((flags & 128) == 128)
+            if ((flags & DLL.FLAG_ALG) == DLL.FLAG_ALG)
                 results.Add(new TestResult("ALG"));
 
-            if ((flags & 256) == 256)
+            if ((flags & DLL.FLAG_MEDIA) == DLL.FLAG_MEDIA)
                 results.Add(new TestResult("Media"));
 
-            if ((flags & 512) == 512)
+            if ((flags & DLL.FLAG_FRAG) == DLL.FLAG_FRAG)
                 results.Add(new TestResult("Fragmentation"));
 
-            if ((flags & 1024) == 1024)
+            if ((flags & DLL.FLAG_TRACERT) == DLL.FLAG_TRACERT)
                 results.Add(new TestResult("Traceroute"));
 
-            if ((flags & 2048) == 2048)
+            if ((flags & DLL.FLAG_BANDWIDTH) == DLL.FLAG_BANDWIDTH)
                 results.Add(new TestResult("Bandwidth"));
 
-            if ((flags & 4096) == 4096)
+            if ((flags & DLL.FLAG_BUFFERBLOAT) == DLL.FLAG_BUFFERBLOAT)
                 results.Add(new TestResult("Bufferbloat"));
 
-            if ((flags & 8192) == 8192)
+            if ((flags & DLL.FLAG_SUMMARY) == DLL.FLAG_SUMMARY)
                 results.Add(new TestResult("Summary"));
 
             // Push tests onto results panel
