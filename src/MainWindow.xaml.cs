@@ -113,7 +113,7 @@ namespace NDT
         {
             Thread thread = new Thread(() =>
             {
-                this.Dispatcher.BeginInvoke((System.Delegate)new System.Action(() => {
+                this.Dispatcher.BeginInvoke(new System.Action(() => {
                     System.Windows.Application.Current.Shutdown();
                 }));
             });
@@ -124,21 +124,21 @@ namespace NDT
         // Activation Request Screen events
         private void btn_verify_info_click(object sender, RoutedEventArgs e)
         {
-            string strPhone = (string)((TextBox)FindName("txt_val_phone")).Text;
+            string strPhone = ((TextBox)FindName("txt_val_phone")).Text;
             Settings.setConfigParameter("IS_INFO_PHONE", strPhone);
-            string strEmail = (string)((TextBox)FindName("txt_val_email")).Text;
+            string strEmail = ((TextBox)FindName("txt_val_email")).Text;
             Settings.setConfigParameter("IS_INFO_EMAIL", strEmail);
 
-            string strKey = (string)((TextBox)FindName("txt_val_key")).Text;
-            string strCmp = (string)((TextBox)FindName("txt_val_cmp")).Text;
-            string strSite = (string)((TextBox)FindName("txt_val_site_id")).Text;
+            string strKey = ((TextBox)FindName("txt_val_key")).Text;
+            string strCmp = ((TextBox)FindName("txt_val_cmp")).Text;
+            string strSite = ((TextBox)FindName("txt_val_site_id")).Text;
             KeyActivation.CheckInputKey(strKey, strCmp, strSite);
         }
         private void btn_cancel_info_click(object sender, RoutedEventArgs e)
         {
             Thread thread = new Thread(() =>
             {
-                this.Dispatcher.BeginInvoke((System.Delegate)new System.Action(() => {
+                this.Dispatcher.BeginInvoke(new System.Action(() => {
                     System.Windows.Application.Current.Shutdown();
                 }));
             });
@@ -370,7 +370,7 @@ namespace NDT
 
         private void loadCustomSettings()
         {
-            prevConfig = (string)config.CurrentConfig;
+            prevConfig = config.CurrentConfig;
             config.CurrentConfig = "Custom";
             
             config.ActivationKey = Util.FormatKeyForUI(Settings.getConfigParameter_String("IS_INFO_KEY"));
@@ -398,7 +398,7 @@ namespace NDT
             config.NumPings = Settings.getConfigParameter_Int("PI_PING_NUMBER");
             config.PingsPerHop = Settings.getConfigParameter_Int("PI_PINGS_PER_HOP");
             config.MediaDuration = Settings.getConfigParameter_Int("PI_MEDIA_TEST_DURATION");
-            config.MediaCodec = Convert.ToInt32(Settings.getConfigParameter_Int("PI_MEDIA_CODEC"));
+            config.MediaCodec = Settings.getConfigParameter_Int("PI_MEDIA_CODEC");
             config.JitterWarnThreshold = Settings.getConfigParameter_Int("TI_THRESHOLD_JITTER_WARN");
             config.JitterFailThreshold = Settings.getConfigParameter_Int("TI_THRESHOLD_JITTER_FAIL");
             config.LatencyWarnThreshold = Settings.getConfigParameter_Int("TI_THRESHOLD_LATENCY_WARN");
@@ -422,7 +422,7 @@ namespace NDT
 
         private void saveCustomSettings()
         {
-            prevConfig = (string)config.CurrentConfig;
+            prevConfig = config.CurrentConfig;
             config.CurrentConfig = "Custom";
 
             Settings.setConfigParameter("IS_INFO_SITEID", txt_val_site_id_settings.Text);
@@ -505,7 +505,7 @@ namespace NDT
 
         private void loadContinuousMonSettings()
         {
-            prevConfig = (string)config.CurrentConfig;
+            prevConfig = config.CurrentConfig;
             config.CurrentConfig = "Continuous";
             
             config.MediaUseLocalDcOnly = Settings.getConfigParameter_Bool("PB_CONT_MEDIA_LOCAL_DC_ONLY");
@@ -524,7 +524,7 @@ namespace NDT
 
         private void saveContinuousMonSettings()
         {
-            prevConfig = (string)config.CurrentConfig;
+            prevConfig = config.CurrentConfig;
             config.CurrentConfig = "Continuous";
             
             Settings.setConfigParameter("PB_CONT_MEDIA_LOCAL_DC_ONLY", config.MediaUseLocalDcOnly);

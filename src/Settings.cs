@@ -131,7 +131,7 @@ namespace NDT
             {
                 int paramValue = 0;
                 IntPtr name = Marshal.StringToHGlobalAnsi(paramName);
-                DLL.Diag_GetConfigParam((char*)name, (void*)&paramValue);
+                DLL.Diag_GetConfigParam((char*)name, &paramValue);
                 Marshal.FreeHGlobal(name);
                 return paramValue;
             }
@@ -143,7 +143,7 @@ namespace NDT
             {
                 int paramValue = 0;
                 IntPtr name = Marshal.StringToHGlobalAnsi(paramName);
-                DLL.Diag_GetConfigParam((char*)name, (void*)&paramValue);
+                DLL.Diag_GetConfigParam((char*)name, &paramValue);
                 Marshal.FreeHGlobal(name);
                 return paramValue == 1;
             }
