@@ -141,12 +141,6 @@ namespace NDT
             }
             set
             {
-                if (value != 0)
-                {
-                    string ttl;
-                    DLL.TestsDict.TryGetValue(value, out ttl);
-                }
-
                 if (value != _curTest)
                 {
                     _curTest = value;
